@@ -1,0 +1,74 @@
+using System;
+using System.Collections;
+using System.Text;
+
+using Communication.Core;
+
+namespace Communication.Thermal
+{
+	/// <summary>
+	/// Fabryka statusów pracy urz¹dzenia.
+	/// </summary>
+	public static class DFStatusFactory
+	{
+		/// <summary>
+		/// Sprawdza, czy przekazane dane zawieraj¹ status.
+		/// </summary>
+		public static bool IsDeviceStatus(RawData data, IDictionary options)
+		{
+			if (data == null)
+			{
+				throw new ArgumentNullException("data");
+			}
+
+			// Either layout is accepted; each check restores the read position, so both can test
+			// the same bytes.
+			return Thermal.DFDeviceStatus.IsDeviceStatus(data, options) ||
+				DFFrameError.IsDeviceStatus(data, options);
+		}
+		
+		/// <summary>
+		/// Zwraca status urz¹dzenia z odczytanych danych.
+		/// </summary>
+		/// <param name="data">Dane ze statusem.</param>
+		/// <param name="encoding">Kodowanie danych.</param>
+		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
+		/// urz¹dzenia w trakcie identyfikacji.</param>
+		/// <returns>Obiekt reprezentuj¹cy status urz¹dzenia.</returns>
+		/// <exception cref="ArgumentNullException">
+		/// <para>
+		/// lub<paramref name="data"/> ma wartoœæ<see langword="null"/>.
+		/// </para>
+		/// <para>
+		/// lub<paramref name="encoding"/> ma wartoœæ<see langword="null"/>.
+		/// </para>
+		/// </exception>
+		/// <seealso cref="IDeviceStatus"/>
+		public static IDeviceStatus ReadDeviceStatus(RawData data, Encoding encoding, IDictionary options)
+		{
+			if (data == null)
+			{
+				throw new ArgumentNullException("data");
+			}
+			
+			if (encoding == null)
+			{
+				throw new ArgumentNullException("encoding");
+			}
+			
+			// The plain status layout is tried before the error layout, so a reply matching both
+			// is read as a plain status.
+			if (Thermal.DFDeviceStatus.IsDeviceStatus(data, options))
+			{
+				return Thermal.DFDeviceStatus.ReadDeviceStatus(data, encoding, options);
+			}
+			if (DFFrameError.IsDeviceStatus(data, options))
+			{
+				return DFFrameError.ReadDeviceStatus(data, encoding, options);
+			}
+			
+			// Data that matches neither layout is rejected here rather than read partly.
+			throw new CommunicationException("Invalid status");
+		}
+	}
+}
