@@ -9,6 +9,13 @@ namespace Communication.Core
     /// Numeric values may be stored, so existing numbers should not be changed.
     /// </summary>
     ECR = 0,
-    FiscalPrinter = 1
+    FiscalPrinter = 1,
+    AnyDevice = ECR,
+    Neo = ECR,
+    CASHIER = ECR,
+    Thermal = FiscalPrinter,
+    Error = FiscalPrinter,
+    ExternalReceipt = FiscalPrinter,
+    GalvarenCasseteV11 = FiscalPrinter
   }
 }

@@ -42,6 +42,7 @@ namespace Communication.Core
         public int ProtocolVersion { get { return protocolVersion; } }
         public bool HasModes { get { return hasModes; } }
 
+        public DeviceVersion(string displayName, DeviceType deviceType, string name, int majorVersion, int minorVersion) : this(displayName, deviceType, name, majorVersion, minorVersion, 0) {}
         public DeviceVersion(string displayName, DeviceType deviceType, string name, int majorVersion, int minorVersion, int build) : this(displayName, deviceType, name, majorVersion, minorVersion, build, 0, false) {}
         public DeviceVersion(string displayName, DeviceType deviceType, string name, int majorVersion, int minorVersion, int build, bool hasModes ) : this(displayName, deviceType, name, majorVersion, minorVersion, build, 0, hasModes) { }
         public DeviceVersion(string displayName, DeviceType deviceType, string name, int majorVersion, int minorVersion, int build, int protocolVersion) : this(displayName, deviceType, name, majorVersion, minorVersion, build, protocolVersion, false) { }

@@ -10,7 +10,6 @@ namespace Communication.Core {
 	using Xml = System.Xml;
 	//
 	using Communication.Core.Serialization;
-	using Communication.Core.Schemas;
 
 	#region Frame
 	/// <summary>

@@ -647,6 +647,11 @@ namespace Communication.Core
 
         protected static Link LoadLinkFromEmbeededResource(string resourceName, Type concreteLinkType)
         {
+            return LoadLinkFromEmbeededResource(resourceName, concreteLinkType, XmlLinkSerializerFactory.Instance.GetSerializer(typeof(Link), concreteLinkType.Assembly));
+        }
+
+        protected static Link LoadLinkFromEmbeededResource(string resourceName, Type concreteLinkType, XmlSerializer serializer)
+        {
             Assembly assembly = concreteLinkType.Assembly;
             using (Stream stream = ResourceStreamLoader.GetManifestResourceStream(assembly, concreteLinkType, resourceName))
             {
@@ -655,7 +660,6 @@ namespace Communication.Core
                     Log.ErrorFormat("Resource {0} not found in {1}", resourceName, concreteLinkType.Name);
                     throw new FileNotFoundException("Nie mogę odnaleźć pliku.",resourceName);
                 }
-                var serializer = XmlLinkSerializerFactory.Instance.GetSerializer(typeof(Link), assembly);
                 return LoadLinkFromFile(serializer, stream);
             }
         }
@@ -716,8 +720,13 @@ namespace Communication.Core
         /// </summary>
         protected static Link LoadLinkFromBaseAndResource(string resourceName, Type concreteLinkType)
         {
+            return LoadLinkFromBaseAndResource(resourceName, concreteLinkType, XmlLinkSerializerFactory.Instance.GetSerializer(typeof(Link), concreteLinkType.Assembly));
+        }
+
+        protected static Link LoadLinkFromBaseAndResource(string resourceName, Type concreteLinkType, XmlSerializer serializer)
+        {
             var baseLink = CreateBaseLink(concreteLinkType);
-            var link = LoadLinkFromEmbeededResource(resourceName, concreteLinkType);
+            var link = LoadLinkFromEmbeededResource(resourceName, concreteLinkType, serializer);
             if (baseLink != null && link != null)
             {
                 link.LoadOrders(baseLink, false);

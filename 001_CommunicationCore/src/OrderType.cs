@@ -12,6 +12,7 @@ namespace Communication.Core
         Write = 2,
         ReadAndWrite = Read | Write,
         Execute = 4,
+        AutoInit = 8,
 
         RawMode = 16
     }

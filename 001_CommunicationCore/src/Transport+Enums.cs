@@ -7,7 +7,9 @@ namespace Communication.Core
     {
         None,
         Send,       // try to resend
-        SendRepeat  // try to resend and wait for rspns
+        SendRepeat, // try to resend and wait for rspns
+        AfterError, // write the request again on every attempt
+        Diagnosis   // repeated attempts are flagged to the device
     }
 
     /// <summary>

@@ -63,6 +63,11 @@ namespace Communication.Thermal
 			get { return error == 0; }
 		}
 
+		public bool IsRemoteLoginActive
+		{
+			get { return false; }
+		}
+
 		/// <summary>
 		/// Returns the status description
 		/// </summary>

@@ -81,6 +81,11 @@ namespace Communication.Thermal
 		{
 			get { return error == 0; }
 		}
+
+		public bool IsRemoteLoginActive
+		{
+			get { return false; }
+		}
 		
 		/// <summary>
 		/// Returns the error description

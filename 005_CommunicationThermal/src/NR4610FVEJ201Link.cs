@@ -9,6 +9,7 @@ namespace Communication.Thermal
 	{
 		private static readonly string XMLFILE = "NR4610FVEJ201.xml";
 		private static NR4610FVEJ201Link prototype;
+		public const int ND_VERSION_PROTOCOL = 262401;
 		/// <summary>
 		/// Every entry passes the same 262401 value, unlike the Th variant's list, which passes
 		/// none.

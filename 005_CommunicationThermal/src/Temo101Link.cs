@@ -19,6 +19,11 @@ namespace Communication.Thermal
 		#region Properties
 
 		/// <summary>
+		/// The name Thermal101Link's probe reports for this device.
+		/// </summary>
+		public const string DF_TYPE_TEMO = "TEMO";
+
+		/// <summary>
 		/// This link's own definition is applied on top of the base link's definition.
 		/// </summary>
 		private static readonly string XMLFILE =

@@ -18,6 +18,8 @@ namespace Communication.Thermal
 		
 		#region Properties
 
+		public const string DF_TYPE_TEMO_102 = "TEMO 1.02";
+
 		/// <summary>
 		/// The 1.0.2 definition is applied on top of the base definition.
 		/// </summary>

@@ -260,7 +260,7 @@ namespace Communication.Thermal
 		{
 			// Orders flagged AutoInit skip the init. All others run the ENQ order first, and if it
 			// fails, that result is returned and the order itself is never sent.
-			if ((order.Type & Order.ExecuteType.AutoInit) == 0) 
+			if ((order.Type & OrderType.AutoInit) == 0) 
 			{
 				CommResult ret0 = initOrder.Execute(this, null, null, commImp, encoding, options);
 				if (!ret0.IsSuccess) 

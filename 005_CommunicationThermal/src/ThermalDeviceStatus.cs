@@ -72,6 +72,11 @@ namespace Communication.Thermal
 			get { return ErrorCode == 0; }
 		}
 
+		public bool IsRemoteLoginActive
+		{
+			get { return false; }
+		}
+
 		#endregion
 
 		#region methods
