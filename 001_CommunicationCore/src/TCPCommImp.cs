@@ -179,7 +179,7 @@ namespace Communication.Core
     /// <param name="count">The number of bytes to write.</param>
     /// <exception cref="ArgumentNullException">buffer is null.</exception>
     /// <exception cref="ArgumentOutOfRangeException">offset or count parameters are outside a valid region of the buffer being passed. Valid regions are from 0 to buffer.Length.-or-offset or count is less than zero.</exception>
-    /// <exception cref="TimeoutException">Socket error 10060, the operation timed out.</exception>
+    /// <exception cref="TimeoutException">Socket error 10060 (10035 under Mono), the operation timed out.</exception>
     ///<exception cref="CommClosedException">Other socket errors, e.g. 10054, connection reset by peer.</exception>
     protected override void RawWrite(byte[] buffer, int offset, int count)
     {
@@ -191,9 +191,9 @@ namespace Communication.Core
       }
       catch (SocketException ex)
       {
-        // ErrorCode 10060 is the Winsock timeout code; it is mapped to TimeoutException to match
-        // the serial implementation.
-        if (ex.ErrorCode == 10060)
+        // ErrorCode 10060 is the Winsock timeout code, and Mono gives 10035 (WouldBlock) for a
+        // timed-out socket; both are mapped to TimeoutException to match the serial implementation.
+        if (ex.ErrorCode == 10060 || ex.ErrorCode == 10035)
         {
           Log.Error("Timeout", ex);
           throw new TimeoutException(ex.Message, ex);
@@ -218,7 +218,7 @@ namespace Communication.Core
     /// <param name="offset">The index of buffer at which to begin reading.</param>
     /// <param name="count">The number of characters to read.</param>
     /// <returns>Number of readed bytes</returns>
-    /// <exception cref="TimeoutException">Socket error 10060, the operation timed out.</exception>
+    /// <exception cref="TimeoutException">Socket error 10060 (10035 under Mono), the operation timed out.</exception>
     /// <exception cref="CommClosedException">Other socket errors.</exception>
     /// <exception cref="CommunicationException">Other errors.</exception>
     protected override int RawRead(byte[] buffer, int offset, int count)
@@ -232,7 +232,7 @@ namespace Communication.Core
       }
       catch (SocketException ex)
       {
-        if (ex.ErrorCode == 10060)
+        if (ex.ErrorCode == 10060 || ex.ErrorCode == 10035)
         {
           Log.Error("Timeout", ex);
           throw new TimeoutException(ex.Message, ex);
