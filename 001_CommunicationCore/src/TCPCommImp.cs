@@ -132,10 +132,12 @@ namespace Communication.Core
         if (IsOpen)
         {
           Log.Debug("Closing socket.");
+          // Cleared first: an Interrupt's Shutdown wakes the reading thread, whose own Close must
+          // then find the socket already closing.
+          connected = false;
           // Shutdown before Close signals the peer that both directions are finished.
           socket.Shutdown(SocketShutdown.Both);
           socket.Close();
-          connected = false;
           Log.Debug("Socket closed.");
         }
       }
