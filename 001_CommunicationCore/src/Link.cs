@@ -650,7 +650,24 @@ namespace Communication.Core
             return LoadLinkFromEmbeededResource(resourceName, concreteLinkType, XmlLinkSerializerFactory.Instance.GetSerializer(typeof(Link), concreteLinkType.Assembly));
         }
 
+        /// <summary>
+        /// A comma-separated list, listed from the base model up, is read in turn into the link of
+        /// the last resource; a later resource's orders take the place of an earlier one's.
+        /// </summary>
         protected static Link LoadLinkFromEmbeededResource(string resourceName, Type concreteLinkType, XmlSerializer serializer)
+        {
+            Link link = null;
+            foreach (string name in resourceName.Split(','))
+            {
+                Link next = LoadLinkFromSingleResource(name.Trim(), concreteLinkType, serializer);
+                if (link != null)
+                    next.LoadOrders(link, false);
+                link = next;
+            }
+            return link;
+        }
+
+        private static Link LoadLinkFromSingleResource(string resourceName, Type concreteLinkType, XmlSerializer serializer)
         {
             Assembly assembly = concreteLinkType.Assembly;
             using (Stream stream = ResourceStreamLoader.GetManifestResourceStream(assembly, concreteLinkType, resourceName))

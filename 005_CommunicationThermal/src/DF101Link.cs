@@ -79,6 +79,7 @@ namespace Communication.Thermal
 			// Checksum is four hexadecimal digits behind an asterisk, computed as CRC-16/CCITT.
 			IntField intField = new IntField(4);
 			intField.IntBase = 16;
+			intField.LeadingZeros = true;
 			intField.Prefix = System.Text.Encoding.UTF8.GetBytes("*");
 			
 			checkSum = new CRC16CCITT(intField);

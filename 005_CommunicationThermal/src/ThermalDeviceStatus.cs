@@ -35,10 +35,10 @@ namespace Communication.Thermal
 
 		static ThermalDeviceStatus()
 		{
-			// Layout: a 4-wide integer field marked with an "h" suffix in XML, then a 2-character
+			// Layout: a 4-wide integer field with an "h" suffix (hex 68), then a 2-character
 			// string.
 			frame = new Frame(
-				new DataField(new IntField(4){XmlHexSuffix = "h"}),
+				new DataField(new IntField(4){XmlHexSuffix = "68"}),
 				new DataField(new StringField(2)));
 			// Error texts are loaded once from the embedded ErrorMessages.xml and keyed by error
 			// code.
