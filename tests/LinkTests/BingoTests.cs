@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Communication.Bingo;
 using Communication.Core;
 using DeviceStandIn;
@@ -35,6 +39,41 @@ namespace LinkTests
 				CommResult result = link.Execute(unknown, null, null, NeoTests.Options(device.Port), link.GetDefaultEncoding, null);
 				Assert.Equal(CommResultEnum.DeviceStatus, result.Result);
 				Assert.Equal("Nieznany rozkaz", result.Status.ToString());
+			}
+		}
+
+		[Fact]
+		public void BadChecksumIsReadAgain()
+		{
+			TcpListener listener = NeoTests.Silent();
+			new Thread(() =>
+			{
+				using (Socket device = listener.AcceptSocket())
+				{
+					device.Receive(new byte[64]);
+					byte[] data = Encoding.ASCII.GetBytes("#v13/0/0/0/0/0/0/X/");
+					byte xor = 0xFF;
+					foreach (byte b in data)
+						xor ^= b;
+					string frame = "\u001BR#v13/0/0/0/0/0/0/X/{0:X2}\u001B\\";
+					device.Send(Encoding.ASCII.GetBytes(string.Format(frame, xor ^ 1) + string.Format(frame, xor)));
+					Thread.Sleep(1000);
+				}
+			}) { IsBackground = true }.Start();
+			try
+			{
+				Link link = Bingo301Link.Create();
+				List<StatusEnum> statuses = new List<StatusEnum>();
+				link.OnStatusChange += (sender, args) => statuses.Add(args.Status);
+				List<IList<object>> outputs = new List<IList<object>>();
+				Assert.True(link.Execute("Recognize", null, outputs, NeoTests.Options(((IPEndPoint)listener.LocalEndpoint).Port), link.GetDefaultEncoding, null).IsSuccess);
+				Assert.Equal("X", outputs[0][7]);
+				Assert.Equal(1, statuses.FindAll(s => s == StatusEnum.InvalidCheckSum).Count);
+				Assert.Equal(1, statuses.FindAll(s => s == StatusEnum.Send).Count);
+			}
+			finally
+			{
+				listener.Stop();
 			}
 		}
 	}
