@@ -53,7 +53,7 @@ namespace Communication.Core
         {
             options[Link.RetryModeOption] = RetryMode;
             int exchanges = 0;
-            CommResult result = CommResult.GetSuccess();
+            CommResult result;
             IList<object> values = inputs != null ? inputs.Read() : null;
             if (values == null)
                 values = new List<object>();
@@ -62,7 +62,7 @@ namespace Communication.Core
                 RawData writeData = new RawData();
                 SendFrame.Write(writeData, values, encoding, options);
                 options[Link.ExchangesOption] = ++exchanges;
-                link.NotifyProgress(exchanges, Join(values), ProgressDirection.Write);
+                link.NotifyProgress(exchanges, string.Join("\t", values), ProgressDirection.Write);
 
                 RawData readData = new RawData();
                 result = link.WriteAndRead(commImp, writeData, readData, encoding, options, true, true);
@@ -70,29 +70,19 @@ namespace Communication.Core
                     result = link.Read(commImp, readData, encoding, options, true);
 
                 result.Exchanges = exchanges;
-                if (result.Result != CommResultEnum.Success)
-                {
-                    if (!result.IsSuccess)
-                        return result;
-                }
-                else if (ReceiveFrame != null)
+                if (!result.IsSuccess)
+                    return result;
+                // A successful device status carries no reply data.
+                if (result.Result == CommResultEnum.Success && ReceiveFrame != null)
                 {
                     IList<object> read = ReceiveFrame.Read(readData, encoding, options);
-                    link.NotifyProgress(exchanges, Join(read), ProgressDirection.Read);
+                    link.NotifyProgress(exchanges, string.Join("\t", read), ProgressDirection.Read);
                     if (outputs != null)
                         outputs.Add(read, ReceiveFrame);
                 }
                 values = inputs != null ? inputs.Read() : null;
             } while (values != null);
             return result;
-        }
-
-        private static string Join(IList<object> values)
-        {
-            List<string> texts = new List<string>();
-            foreach (object value in values)
-                texts.Add(Convert.ToString(value));
-            return string.Join("\t", texts.ToArray());
         }
 
         public override string ToString()
