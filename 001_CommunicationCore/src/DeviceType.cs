@@ -15,7 +15,7 @@ namespace Communication.Core
     CASHIER = ECR,
     Thermal = FiscalPrinter,
     Error = FiscalPrinter,
-    ExternalReceipt = FiscalPrinter,
+    ExternalReceipt = 2,
     GalvarenCasseteV11 = FiscalPrinter
   }
 }

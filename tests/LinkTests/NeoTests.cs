@@ -10,6 +10,10 @@ using Communication.Neo;
 using DeviceStandIn;
 using Xunit;
 
+// The links that LinkFactory hands out are shared, and recognition keeps its connection in the
+// link, so the test classes that recognize devices do not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LinkTests
 {
 	/// <summary>
@@ -43,11 +47,18 @@ namespace LinkTests
 		{
 			using (StandInDevice device = new StandInDevice("Neo", "7", "NEO 1.03", "1234", 0))
 			{
+				Assert.Null(DeviceVersion.RecognizeDevice(Options(device.Port), () => null));
 				int asked = 0;
 				DeviceVersion version = DeviceVersion.RecognizeDevice(Options(device.Port), () => { asked++; return "1234"; });
 				Assert.Equal("NEO 1.03", version.DisplayName);
 				Assert.Equal(1, asked);
-				Assert.Null(DeviceVersion.RecognizeDevice(Options(device.Port), () => null));
+
+				// the login lasts for the device, so an order on a later connection is answered
+				Link link = Neo103Link.Create();
+				List<IList<object>> outputs = new List<IList<object>>();
+				Assert.True(link.Execute("StatusGet", null, outputs, Options(device.Port), link.GetDefaultEncoding, null).IsSuccess);
+				Assert.Equal(7, outputs[0][0]);
+				Assert.Equal("NEO 1.03", outputs[0][11]);
 			}
 		}
 
@@ -62,10 +73,8 @@ namespace LinkTests
 				Assert.Equal(CommResultEnum.DeviceStatus, result.Result);
 				Assert.Equal("Wymagane logowanie zdalne", result.Status.ToString());
 				Assert.Equal("Wymagane logowanie zdalne", link.GetErrorMessage(840));
-
-				// each Execute opens a new connection, which starts logged out
-				device.Dispose();
 			}
+			// a device without a password answers the other orders
 			using (StandInDevice device = new StandInDevice("Neo", "4", "NEO 1.02", null, 0))
 			{
 				Link link = Neo102Link.Create();

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -29,6 +31,14 @@ namespace LinkTests
 			Assert.Equal("THERMAL 4.2.2FV", fv.DisplayName);
 			Assert.IsType<ThermalFV302Link>(LinkFactory.Instance.CreateLink(fv));
 			Assert.Equal("GALVARENCASSETTE 1.1", NeoTests.Recognize("DF", "THERMAL FV", "1.1").DisplayName);
+
+			// every concrete link of the three link assemblies is handed out, the Temo links among them
+			List<Type> listed = LinkFactory.Instance.GetSupportedLinks().ConvertAll(link => link.GetType());
+			foreach (Type type in new[] { typeof(Communication.Neo.Neo101Link), typeof(Communication.Bingo.Bingo101Link), typeof(Thermal101Link) }
+				.SelectMany(link => link.Assembly.GetTypes()).Where(Link.IsValidLinkType))
+				Assert.Contains(type, listed);
+			DeviceVersion temo11 = LinkFactory.Instance.GetSupportedDevices().Single(device => device.DisplayName == "TEMO 1.1");
+			Assert.IsType<Temo101Link>(LinkFactory.Instance.CreateLink(temo11));
 		}
 
 		private static byte[] Received(Socket socket)
