@@ -133,9 +133,9 @@ namespace Communication.Core
 						break;
 				}
 			}
-			// A zero year, month or day is taken as an empty date and returns the minimum date
-			// instead of throwing.
-			if (year == 0 || month == 0 || day == 0)
+			// A zero month or day, or a zero four-digit year, is taken as an empty date and returns
+			// the minimum date instead of throwing; a two-digit year 00 is the year 2000.
+			if ((year == 0 && Array.IndexOf(formatStrings, "yy") < 0) || month == 0 || day == 0)
 				return new DateTime(1, 1, 1);
 
 			// Two-digit years pivot at 70: 0 to 69 become 2000 to 2069, and 70 to 99 become 1970

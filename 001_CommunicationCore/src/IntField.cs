@@ -76,9 +76,9 @@ namespace Communication.Core
 			string stringValue;
 			if (LeadingZeros)
 			{
-				// With leading zeros the format string decides the digits, so a base-2 field is
-				// written in hexadecimal here.
-				stringValue = string.Format(FormatString, (int)value);	
+				// With leading zeros the format string decides the digits; it has no binary form, so
+				// base 2 is padded with zeros to the width instead.
+				stringValue = IntBase == 2 ? System.Convert.ToString((int)value, 2).PadLeft(Width, '0') : string.Format(FormatString, (int)value);
 			}
 			else
 			{

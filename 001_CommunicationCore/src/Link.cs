@@ -562,7 +562,7 @@ namespace Communication.Core
                     // bytes.
                     commImp.DiscardInBuffer();
                     var result = order.Execute(this, null,
-                        new ListDataAdapter(values), this.commImp, Encoding.UTF8,
+                        new ListDataAdapter(values), commImp, Encoding.UTF8,
                         new System.Collections.Specialized.ListDictionary());
 
                     if (result.IsSuccess)

@@ -22,6 +22,7 @@ namespace Communication.Core {
         #region [ Static ]
 
         private static LinkFactory instance = null;
+        private static readonly object instanceLock = new object();
         /// <summary>
         /// Logger named after this class, resolved through reflection at type load.
         /// </summary>
@@ -30,12 +31,14 @@ namespace Communication.Core {
         //--------------------------------------
         //--------------------------------------
         public static LinkFactory Instance {
-            // Lazy creation without locking; two threads arriving first may each build and scan a
-            // factory.
+            // Lazy creation under a lock; the factory is published only once its scan is done.
             get {
-                if (instance == null) {
-                    instance = new LinkFactory();
-                    instance.PopulateLinks();
+                lock (instanceLock) {
+                    if (instance == null) {
+                        LinkFactory factory = new LinkFactory();
+                        factory.PopulateLinks();
+                        instance = factory;
+                    }
                 }
 
                 return instance;

@@ -138,10 +138,8 @@ namespace Communication.Core
           if (data.BytesToRead <= width)
           {
             Log.DebugFormat("No suffix found, assuming length {0}/{1}", data.BytesToRead, width);
-            // With no suffix, the value is taken to run to the end. Count + 1 minus Index is more
-            // than BytesToRead, and it passes the Width check only because BytesToRead is at most
-            // width here.
-            dataIndex = data.Count + 1;
+            // With no suffix, the value is taken to run to the end of the data.
+            dataIndex = data.Count;
           }
           else
           {

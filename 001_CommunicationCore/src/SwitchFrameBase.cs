@@ -26,13 +26,14 @@ namespace Communication.Core
 			get { return caseValues; }
 			set
 			{
-				// A comma-separated entry maps several keys to one case, e.g. "1,2" sends both to
-				// case i; a later duplicate key overrides an earlier one. Assigning null throws.
+				// A comma-separated entry maps several keys to one case, e.g. "1, 2" sends both to
+				// case i; keys are trimmed like the switch value, and a later duplicate key
+				// overrides an earlier one. Assigning null throws.
 				caseValues = value;
 				val2Field.Clear();
 				for (int i = 0; i < value.Length; i++) {
 					foreach (string s in value[i].Split(','))
-						val2Field[s] = i;
+						val2Field[s.Trim()] = i;
 				}
 			}
 		}

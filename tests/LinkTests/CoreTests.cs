@@ -95,6 +95,41 @@ namespace LinkTests
 		}
 
 		[Fact]
+		public void FieldsReadWhatTheyWrite()
+		{
+			RawData data = new RawData();
+			IntField bits = new IntField(8) { IntBase = 2, LeadingZeros = true };
+			bits.Write(data, 5, Ascii);
+			Assert.Equal("00000101", Ascii.GetString(data.Data, 0, data.Count));
+			Assert.Equal(5, bits.Read(data, Ascii));
+
+			// a suffixed last field may come without its suffix, up to its full width
+			data.Clear();
+			data.Append(Ascii.GetBytes("abc"));
+			Assert.Equal("abc", new StringField(3) { XmlHexSuffix = "00" }.Read(data, Ascii));
+		}
+
+		[Fact]
+		public void SwitchFramesPickTheirCase()
+		{
+			Frame frame = new Frame(new DataField(new IntField(1)), new SwitchFrame { CaseValues = new[] { "0", "1, 2" },
+				CaseFields = new[] { new Frame(), new Frame(new DataField(new StringField(2))) } });
+			RawData data = new RawData();
+			data.Append(Ascii.GetBytes("2ab"));
+			Assert.Equal(new List<object> { 2, "ab" }, frame.Read(data, Ascii, new ListDictionary()));
+
+			SwitchForwardFrame forward = new SwitchForwardFrame { CaseValues = new[] { "A", "B" }, CaseFields = new[] {
+				new Frame(new ConstField("A"), new DataField(new IntField(1))), new Frame(new ConstField("B"), new DataField(new StringField(2))) } };
+			data.Clear();
+			data.Append(Ascii.GetBytes("Bxy"));
+			List<object> values = new List<object>(forward.Read(data, Ascii, new ListDictionary()));
+			Assert.Equal(new List<object> { 1, "xy" }, values);
+			data.Clear();
+			forward.Write(data, values, Ascii, new ListDictionary());
+			Assert.Equal("Bxy", Ascii.GetString(data.Data, 0, data.Count));
+		}
+
+		[Fact]
 		public void TextAdaptersUseALineARowAndTabs()
 		{
 			MemoryStream stream = new MemoryStream(Ascii.GetBytes("1\tab\n2\tcd\n"));

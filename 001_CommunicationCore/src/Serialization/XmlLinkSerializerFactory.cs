@@ -17,7 +17,7 @@ namespace Communication.Core.Serialization
 		/// <summary>
 		/// Cache of <see cref="XmlSerializer"/>
 		/// </summary>
-		private readonly Dictionary<int, XmlSerializer> _serializers = new Dictionary<int, XmlSerializer>();
+		private readonly Dictionary<string, XmlSerializer> _serializers = new Dictionary<string, XmlSerializer>();
 
 		/// <summary>
 		/// Synchronization
@@ -111,15 +111,13 @@ namespace Communication.Core.Serialization
 		/// </summary>
 		/// <param name="type">Type that will be serializied</param>
 		/// <param name="assemblies">Other additional assemblies</param>
-		/// <returns>Key combined from the hash codes</returns>
-		protected int GetKey(Type type, Assembly[] assemblies)
+		/// <returns>Key combined from the full names</returns>
+		protected string GetKey(Type type, Assembly[] assemblies)
 		{
-			// The key combines hash codes with XOR, so passing the same assembly twice cancels it
-			// out. Two different sets of types can also collide and receive a serializer built for
-			// another set.
-			int key = type.GetHashCode();
+			// The key joins the full names, so different types or assembly sets never share it.
+			string key = type.AssemblyQualifiedName;
 			foreach (Assembly a in assemblies)
-				key ^= a.GetHashCode();
+				key += "|" + a.FullName;
 
 			return key;
 		}
@@ -153,7 +151,7 @@ namespace Communication.Core.Serialization
 			if (assemblies == null)
 				throw new ArgumentNullException("assemblies");
 
-			int key = GetKey(type, assemblies);
+			string key = GetKey(type, assemblies);
 			lock(_syncObj)
 			{
 				// The lock is released during construction, so two threads that miss at once may
