@@ -271,13 +271,11 @@ namespace Communication.Thermal
 			{
 				string model = ((string) dataValues[0]).Trim().ToUpperInvariant();
 				string version  = ((string) dataValues[1]).Trim();
-				// Removes every "FV" substring, so the model compared below never contains it.
-				model = model.Replace("FV", "").Trim();
+				// Only a trailing "FV" is left out of the reported name, so "THERMAL FV" is reported
+				// as "THERMAL"; the model itself is compared whole with the constants below.
+				string name = model.EndsWith(" FV") ? model.Substring(0, model.Length - 3) : model;
 				
 				
-				// After the removal above, the constants that contain "FV" can never be equal to
-				// the model; matches come from the others, with "THERMAL" covering the plain
-				// thermal models.
 				if (DF_TYPE_THERMALFV.Equals(model)
 				    || DF_TYPE_THERMALHSFV.Equals(model)
 				    || DF_TYPE_THERMALFVEJ.Equals(model)
@@ -299,8 +297,8 @@ namespace Communication.Thermal
 						build = int.Parse(verParts[2]);
 					// Every accepted model is reported with the same device type and protocol
 					// version.
-					return new DeviceVersion(model + ' ' + version,
-					                         DeviceType.GalvarenCasseteV11, model, major, minor, build,
+					return new DeviceVersion(name + ' ' + version,
+					                         DeviceType.GalvarenCasseteV11, name, major, minor, build,
 					                         DF_VERSION_PROTOCOL);
 				}
 			}

@@ -19,7 +19,7 @@ namespace Communication.Thermal
 		/// <summary>
 		/// Resources are listed from the base model up to this one.
 		/// </summary>
-		private static readonly string XMLFILE = "Thermal101.xml, Thermal401.xml";
+		private static readonly string XMLFILE = "Thermal101.xml, Thermal5V203.xml, Thermal401.xml";
 		
 		private static readonly DeviceVersion[] supportedDevices = new DeviceVersion [] {
 			new DeviceVersion("ND712 USD 4.1", DeviceType.Thermal, "THERMAL", 4, 1, 0),

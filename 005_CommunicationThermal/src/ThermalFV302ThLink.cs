@@ -19,7 +19,7 @@ namespace Communication.Thermal
 		/// <summary>
 		/// Resources are listed from the base model up to this one.
 		/// </summary>
-		private static readonly string XMLFILE = "Thermal101.xml, Thermal401.xml, ThermalFV302.xml, ThermalFV302Th.xml";
+		private static readonly string XMLFILE = "Thermal101.xml, Thermal5V203.xml, Thermal401.xml, ThermalFV302.xml, ThermalFV302Th.xml";
 
 		/// <summary>
 		/// These entries carry no protocol value, unlike the DF101-based ThermalFV302Link list.

@@ -31,6 +31,9 @@ namespace LinkTests
 			Assert.Equal("THERMAL 4.2.2FV", fv.DisplayName);
 			Assert.IsType<ThermalFV302Link>(LinkFactory.Instance.CreateLink(fv));
 			Assert.Equal("GALVARENCASSETTE 1.1", NeoTests.Recognize("DF", "THERMAL FV", "1.1").DisplayName);
+			DeviceVersion fvej = NeoTests.Recognize("DF", "THERMAL FV EJ", "5.1");
+			Assert.Equal("THERMAL 5.1.1 FVEJ", fvej.DisplayName);
+			Assert.IsType<ThermalFVEJ101Link>(LinkFactory.Instance.CreateLink(fvej));
 
 			// every concrete link of the three link assemblies is handed out, the Temo links among them
 			List<Type> listed = LinkFactory.Instance.GetSupportedLinks().ConvertAll(link => link.GetType());
@@ -83,6 +86,18 @@ namespace LinkTests
 				Assert.True(link.Execute("VERSION", null, outputs, NeoTests.Options(device.Port), link.GetDefaultEncoding, null).IsSuccess);
 				Assert.Equal(new List<object> { "THERMAL", "1.1" }, outputs[0]);
 			}
+		}
+
+		[Fact]
+		public void DFFrameReadsATokenAndFieldsInAnyOrder()
+		{
+			DFFrame frame = new DFFrame { FieldNames = new[] { "ab", "cd" }, Fields = new FieldBase[] {
+				new DataField(new StringField(3) { XmlHexSuffix = "00" }), new DataField(new StringField(3) { XmlHexSuffix = "00" }) } };
+			RawData data = new RawData();
+			data.Append(Encoding.ASCII.GetBytes("\u000E0012cdxy\0"));
+			var options = new System.Collections.Specialized.ListDictionary();
+			Assert.Equal(new List<object> { "xy" }, frame.Read(data, Encoding.ASCII, options));
+			Assert.Equal(12, options[DFFrame.TokenOption]);
 		}
 
 		[Fact]

@@ -181,16 +181,15 @@ namespace Communication.Core
 			while (count < fields.Length && data.BytesToRead > 0)
 			{
 				// The token check consumes bytes even when it fails, so the position is saved
-				// here.
+				// here and restored before the token, if any, is read.
 				int index = data.Index;
-				if (TokenField.IsValid(data, options))
+				bool hasToken = TokenField.IsValid(data, options);
+				data.Index = index;
+				if (hasToken)
 				{
 					Log.Debug("Reading token");
 					TokenField.Read(data, values, encoding, options);
 				}
-				// Rewinds to the saved position, which undoes the token read as well, so the name
-				// is read from where the token began.
-				data.Index = index;
 
 				string name = (string) NameField.Read(data, encoding);
 				if (string.IsNullOrEmpty(name))
@@ -214,9 +213,8 @@ namespace Communication.Core
 				start++;
 			}
 
-			// Only the first count field slots are copied, in definition order; this assumes the
-			// fields received are the leading ones.
-			for (int i = 0; i < count; i++)
+			// Every field slot is copied in definition order; a field not received adds nothing.
+			for (int i = 0; i < fields.Length; i++)
 			{
 				foreach (object fieldValue in fieldValues[i])
 				{
