@@ -176,7 +176,13 @@ namespace ApplicationUpdate {
 			worker.DoWork += worker_DoWork;
 			worker.ProgressChanged += worker_ProgressChanged;
 			worker.WorkerReportsProgress = true;
-			worker.RunWorkerCompleted += (o, ex) => CloseSelf();
+			worker.RunWorkerCompleted += (o, ex) => {
+				if(ex.Error != null) {
+					Log.Error(ex.Error);
+					MessageBox.Show("Wystąpił błąd podczas aktualizacji. \r\n" + ex.Error.Message, "Błąd", MessageBoxButton.OK, MessageBoxImage.Error);
+				}
+				CloseSelf();
+			};
 			Log.Debug("Starting worker");
 			worker.RunWorkerAsync();
 		}

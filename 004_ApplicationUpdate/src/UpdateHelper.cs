@@ -21,7 +21,7 @@ namespace ApplicationUpdate {
 			var url = serverAddress + "/" + Update.DESCRIPTIONFILE;
 			Log.InfoFormat("Downloading description from {0}",url);
 			try {
-				var wc = new WebClient();
+				using(var wc = new WebClient())
 				using(var stm = wc.OpenRead(url)) {
 					return (ApplicationDescription)GetSerializer().Deserialize(stm);
 				}
@@ -43,9 +43,8 @@ namespace ApplicationUpdate {
 					Log.ErrorFormat("File path outside of destination folder: {0}", destName);
 					return false;
 				}
-				var wc = new WebClient();
 				if(!Directory.Exists(destDir)) Directory.CreateDirectory(destDir);
-				wc.DownloadFile(url,dest);
+				using(var wc = new WebClient()) wc.DownloadFile(url,dest);
 				return true;
 			} catch(Exception ex) {
 				Log.Error(ex);
@@ -59,7 +58,7 @@ namespace ApplicationUpdate {
 		}
 
 		public static string ComputeHash(string file) {
-			var sha1 = new SHA1Managed();
+			using(var sha1 = new SHA1Managed())
 			using(Stream stm = new FileStream(file,FileMode.Open,FileAccess.Read)) {
 				var hash = sha1.ComputeHash(stm);
 				var sb = new StringBuilder(hash.Length*2);
