@@ -15,7 +15,7 @@ namespace Communication.Core
 			// An empty field reads as false; any non-zero byte reads as true.
 			if (bytes.Length == 0)
 				return false;
-			return bytes[0] == 0 ? false : true;
+			return bytes[0] != 0;
 		}
 	}
 }

@@ -51,11 +51,11 @@ namespace Communication.Core
 		}
 
 		#region implemented abstract members of FieldBase
-		protected override void InternalWrite(RawData data, IEnumerator value1, IList<object> values, Encoding encoding, IDictionary options, int no)
+		protected override void InternalWrite(RawData data, IEnumerator value, IList<object> values, Encoding encoding, IDictionary options, int no)
 		{
 			// Consumes no input value, so the constant does not shift the alignment of data
 			// values.
-			data.Append(value);
+			data.Append(this.value);
 		}
 
 		protected override void InternalRead(RawData data, IList<object> values, Encoding encoding, IDictionary options, int no)

@@ -20,7 +20,7 @@ namespace Communication.Core
 			long result = 0;
 			// A first byte of 0x50 or more marks a negative value stored as a hundreds complement
 			// of the full width.
-			bool negative = (bytes[0] >= 0x50) ? true : false;
+			bool negative = bytes[0] >= 0x50;
 
 			for (int i = 0; i < Math.Min(Width, bytes.Length); i++)
 			{
@@ -50,11 +50,11 @@ namespace Communication.Core
 
 			for (int i = Width - 1; i >= 0; i--)
 			{
-				byte someByte = (byte)(number % 100);
+				byte twoDigits = (byte)(number % 100);
 				number /= 100;
 				// Each byte holds two decimal digits, tens in the high nibble, e.g. 42 becomes
 				// 0x42.
-				bytes[i] = (byte)(((someByte / 10) << 4) + (someByte % 10));
+				bytes[i] = (byte)(((twoDigits / 10) << 4) + (twoDigits % 10));
 			}
 			return bytes;
 		}

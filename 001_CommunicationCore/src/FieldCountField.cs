@@ -35,9 +35,9 @@ namespace Communication.Core
 		                                  IDictionary options, int no)
 		{
 			// Integer division truncates; DivideBy 0 throws DivideByZeroException.
-			int tmp = (values.Count - decreaseBy) / divideBy;
-			Log.DebugFormat("FieldCountField count={0} set={1}", values.Count, tmp);
-			return tmp;
+			int count = (values.Count - decreaseBy) / divideBy;
+			Log.DebugFormat("FieldCountField count={0} set={1}", values.Count, count);
+			return count;
 		}
 		/// <summary>
 		/// The read count is only logged and not stored, so values keeps only the real fields.

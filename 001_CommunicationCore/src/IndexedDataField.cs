@@ -8,7 +8,7 @@ namespace Communication.Core
 {
 	/// <summary>
 	/// Klasa do tworzenia pól indeksowanych, w odróżnieniu od EnumeratorField brana jest określona wartość z kolekcji
-	/// a nie z pêtli.
+	/// a nie z pętli.
 	/// </summary>
 	[Serializable]
 	public class IndexedDataField : Field

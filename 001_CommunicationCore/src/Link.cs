@@ -181,7 +181,7 @@ namespace Communication.Core
                 if (!CheckSum.IsValid(data, 0, index, encoding))
                 {
                     Log.Error("Invalid checksum");
-                    return new CommResult(CommResultEnum.InvalidChecksum, (IDeviceStatus)null, (Exception)null, (string)null);
+                    return new CommResult(CommResultEnum.InvalidChecksum, null, null, null);
                 }
                 data.Index = oldIndex;
                 data.Count = index;
@@ -390,9 +390,9 @@ namespace Communication.Core
             {
                 return LogAndWrap(ae, "Nieprawidłowy parametr.", options);
             }
-            catch (InvalidOperationException off)
+            catch (InvalidOperationException ioe)
             {
-                return LogAndWrap(off, "Nieprawidłowa operacja.", options);
+                return LogAndWrap(ioe, "Nieprawidłowa operacja.", options);
             }
             catch (CommClosedException cce)
             {

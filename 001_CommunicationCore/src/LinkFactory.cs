@@ -126,12 +126,12 @@ namespace Communication.Core {
             if (device == null)
                 throw new ArgumentNullException("device");
 
-            Link v;
+            Link link;
 
             // Returns the shared instance built during the scan, not a new link; an unknown
             // version gives null rather than an exception.
-            if (this._links.TryGetValue(device, out v))
-                return v;
+            if (this._links.TryGetValue(device, out link))
+                return link;
 
             // Not Found
             return null;

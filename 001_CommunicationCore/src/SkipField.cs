@@ -5,7 +5,7 @@ using System.Collections;
 namespace Communication.Core
 {
 	/// <summary>
-	/// Klasa, która ignoruje odebrane dane i wysyła wartoœæ "SkipValue"
+	/// Klasa, która ignoruje odebrane dane i wysyła wartość "SkipValue"
 	/// </summary>
 	public class SkipField : FieldBase
 	{

@@ -103,7 +103,7 @@ namespace Communication.Core.Serialization
 				// attribute throws a NullReferenceException, and a key that is not an integer
 				// makes Int32.Parse throw.
 				reader.MoveToContent();
-				foreach (XElement xe in XElement.Load(reader).Elements("entry").Select(el => el))
+				foreach (XElement xe in XElement.Load(reader).Elements("entry"))
 				{
 					// Assigning by index means a repeated key keeps the last value instead of
 					// throwing.

@@ -161,12 +161,12 @@ namespace Communication.Core.Serialization
 			}
 
 			HashSet<Type> typeSet = new HashSet<Type>();
-			Assembly m_assembly = typeof(XmlLinkSerializerFactory).Assembly;
+			Assembly coreAssembly = typeof(XmlLinkSerializerFactory).Assembly;
 			// Concrete subclasses of the included types are collected from this library, from the
 			// assembly of the target type, and from every extra assembly, so that polymorphic
 			// values can be serialized.
-			PopulateTypes(m_assembly, typeSet, includeTypes);
-			if (type.Assembly != m_assembly)
+			PopulateTypes(coreAssembly, typeSet, includeTypes);
+			if (type.Assembly != coreAssembly)
 				PopulateTypes(type.Assembly, typeSet, includeTypes);
 
 			foreach (Assembly a in assemblies)
