@@ -39,7 +39,7 @@ namespace Communication.Neo
         /// <summary>
         /// Overhead subtracted from the received byte count before it is compared with FLEN.
         /// </summary>
-        protected const int FLENOReadffset = 6 + 4 + 4;
+        protected const int FLENReadOffset = 6 + 4 + 4;
 
         public const string TOKENOPTION = "TOKEN";
         public const string FLAGSOPTION = "FLAGS";
@@ -67,8 +67,7 @@ namespace Communication.Neo
         {
             // Two-byte little-endian CRC16-CCITT. Its width must stay equal to CHKLength, because
             // Write counts CHKLength into FLEN.
-            CRC16CCITT checkSum = new CRC16CCITT(new IntLEField() { Width = CHKLength });
-            this.checkSum = checkSum;
+            this.checkSum = new CRC16CCITT(new IntLEField() { Width = CHKLength });
 
             // Field order and widths define the header: FLAGS, TOKEN and FLEN, little-endian, 8
             // bytes in all. Changing a width means changing FLENOffset too.
@@ -124,7 +123,7 @@ namespace Communication.Neo
         public byte FrameSuffix { get { return 0x03; } }
 
         // Constante de acuerdo con protocolo
-        public byte EscapeChar { get { return 0x10; } }
+        public byte EscapeChar { get { return SYN; } }
 
 
         [XmlIgnore]
@@ -185,17 +184,17 @@ namespace Communication.Neo
             // read.
             data.Count = synFound;
 
-            Neo101Link.Log.InfoFormat("Reading protocol frame");
+            Log.InfoFormat("Reading protocol frame");
             protocolFrame.Read(data, encoding, options);
-            Neo101Link.Log.DebugFormat("After protocol pack {0}", data);
+            Log.DebugFormat("After protocol pack {0}", data);
 
             // An FLEN of zero skips the check. A mismatch is only logged and the frame is still
             // accepted. Example: FLEN 20 expects data.Count 34.
             if ((int)options[FLENOPTION] != 0)
             {
-                if ((int)options[FLENOPTION] != data.Count - FLENOReadffset)
+                if ((int)options[FLENOPTION] != data.Count - FLENReadOffset)
                 {
-                    Log.ErrorFormat("Invalid frame length {0} should be {1}", data.Count - FLENOReadffset, (int)options[FLENOPTION]);
+                    Log.ErrorFormat("Invalid frame length {0} should be {1}", data.Count - FLENReadOffset, (int)options[FLENOPTION]);
                 }
             }
         }
@@ -208,16 +207,16 @@ namespace Communication.Neo
             options[FLENOPTION] = data.Count + FLENOffset + CHKLength + 2;
              
             // options must hold "RetryMode"; a missing key unboxes null and throws.
-            RetryMode retryMode = (RetryMode)options["RetryMode"];
+            RetryMode retryMode = (RetryMode)options[RetryModeOption];
 
             // A missing "WriteAttempt" counts as the first attempt. A new token is drawn only
             // then, so retries resend the same token.
-            int writeAttemp = options.Contains("WriteAttempt") ? (int)options["WriteAttempt"] : 1;
-            if (writeAttemp == 1) options[TOKENOPTION] = rand.Next();
+            int writeAttempt = options.Contains(WriteAttemptOption) ? (int)options[WriteAttemptOption] : 1;
+            if (writeAttempt == 1) options[TOKENOPTION] = rand.Next();
 
             // FLAGS 0x10 marks a repeated attempt only in Diagnosis retry mode. First attempts and
             // other modes send 0.
-            if (writeAttemp == 1 || retryMode != RetryMode.Diagnosis)
+            if (writeAttempt == 1 || retryMode != RetryMode.Diagnosis)
                 options[FLAGSOPTION] = 0;
             else
                 options[FLAGSOPTION] = 0x10;

@@ -44,7 +44,7 @@ namespace Communication.Neo
     public override string ToString()
     {
       // The text does not include the confirmed command number.
-      return String.Format("Sukces");
+      return "Sukces";
     }
 
     /// <summary>

@@ -171,16 +171,16 @@ namespace Communication.Neo
       if(encoding == null)
         throw new ArgumentNullException("encoding");
 
-      var readed = StatusFrame.Read(data, encoding, options);
+      var fields = StatusFrame.Read(data, encoding, options);
 
       try
       {
         return new NeoDeviceStatus
           {
-            cmdId = Convert.ToInt32(readed[0]),
-            transmError = Convert.ToInt32(readed[1]),
-            execError = Convert.ToInt32(readed[2]),
-            additional = Convert.ToInt32(readed[3])
+            cmdId = Convert.ToInt32(fields[0]),
+            transmError = Convert.ToInt32(fields[1]),
+            execError = Convert.ToInt32(fields[2]),
+            additional = Convert.ToInt32(fields[3])
           };
       }
       catch(Exception ex)
