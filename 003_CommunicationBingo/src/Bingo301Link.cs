@@ -107,7 +107,7 @@ namespace Communication.Bingo
                 var fullver = fullvername.Split('.');
                 var verMajor = 0;
                 var verMinor = 0;
-                var verPathc = 0;
+                var verPatch = 0;
                 if( fullver.Length > 0 )
                 {
                     verMajor = Int32.Parse(fullver[0]);
@@ -120,7 +120,7 @@ namespace Communication.Bingo
                 
                 if (fullver.Length > 2)
                 {
-                    verPathc = Int32.Parse(fullver[2]);
+                    verPatch = Int32.Parse(fullver[2]);
                 }
 
                 var fullname = ""; 
@@ -159,12 +159,12 @@ namespace Communication.Bingo
 
                 // The name joins model and version, e.g. "BINGO HS 3.01", in the same form as the
                 // SupportedDevices entries.
-                var deviceVersion = new DeviceVersion(fullname + " " + fullvername, DeviceType.CASHIER, fullname, verMajor, verMinor, verPathc);
+                var deviceVersion = new DeviceVersion(fullname + " " + fullvername, DeviceType.CASHIER, fullname, verMajor, verMinor, verPatch);
                 return deviceVersion;
             }
             catch (Exception e)
             {
-                Link.Log.Error(e);
+                Log.Error(e);
                 return null;
             }
         }
