@@ -15,37 +15,37 @@ namespace Communication.Thermal
 		#region Members
 
 		/// <summary>
-		/// Typ urz¹dzenia ComboDF z zainstalowan¹ firmware (Fiskalno Validation).
+		/// Typ urządzenia ComboDF z zainstalowaną firmware (Fiskalno Validation).
 		/// </summary>
 		public const string DF_TYPE_COMBOFV = "COMBO DF FV";
 
 		/// <summary>
-		/// Typ urz¹dzenia Drukarki termicznej z zainstalowan¹ firmware (EJ Validation).
+		/// Typ urządzenia Drukarki termicznej z zainstalowaną firmware (EJ Validation).
 		/// </summary>
 		public const string DF_TYPE_THERMALFVEJ = "THERMAL FV EJ";
 		
 		/// <summary>
-		/// Typ urz¹dzenia Drukarki termicznej z zainstalowan¹ firmware (High Speed && EJ Validation).
+		/// Typ urządzenia Drukarki termicznej z zainstalowaną firmware (High Speed && EJ Validation).
 		/// </summary>
 		public const string DF_TYPE_THERMALHSFVEJ = "THERMAL HS FV EJ";
 		
 		/// <summary>
-		/// Typ urz¹dzenia Drukarki termicznej z zainstalowan¹ firmware (High Speed Fiskalno Validation).
+		/// Typ urządzenia Drukarki termicznej z zainstalowaną firmware (High Speed Fiskalno Validation).
 		/// </summary>
 		public const string DF_TYPE_THERMALHSFV = "THERMAL";
 
 		/// <summary>
-		/// Typ urz¹dzenia Drukarki termicznej z zainstalowan¹ firmware (Fiskalno Validation).
+		/// Typ urządzenia Drukarki termicznej z zainstalowaną firmware (Fiskalno Validation).
 		/// </summary>
 		public const string DF_TYPE_THERMALFV = "THERMAL FV";
 		
 		/// <summary>
-		/// Typ urz¹dzenia TemoPrinter z zainstalowan¹ firmware (High Speed Validation & EJ Validation).
+		/// Typ urządzenia TemoPrinter z zainstalowaną firmware (High Speed Validation & EJ Validation).
 		/// </summary>
 		public const string DF_TYPE_TEMOHSFVEJ = "TEMO HS FV EJ";
 		
 		/// <summary>
-		/// Typ urz¹dzenia TH230+ Version with EJ Validation HIGH Speed & Fiscal Validation
+		/// Typ urządzenia TH230+ Version with EJ Validation HIGH Speed & Fiscal Validation
 		/// </summary>
 		public const string DF_TYPE_NIXDORFTHFVEJ = "NIXDORF TH230+ FV EJ";
 		
@@ -55,7 +55,7 @@ namespace Communication.Thermal
 		public const string DF_TYPE_4610NRFVEJ = "4610-1NR FV EJ";
 		
 		/// <summary>
-		/// Wersja protoko³u.
+		/// Wersja protokołu.
 		/// </summary>
 		public const int DF_VERSION_PROTOCOL = 262401;
 
@@ -105,7 +105,7 @@ namespace Communication.Thermal
 		private static readonly byte[] frameSuffix = new byte[] { 0x03 };
 
 		/// <summary>
-		/// Obs³ugiwane urz¹dzenia.
+		/// Obsługiwane urządzenia.
 		/// </summary>
 		private static readonly DeviceVersion[] supportedDevices =
 		{
@@ -114,7 +114,7 @@ namespace Communication.Thermal
 		};
 
 		/// <summary>
-		/// Pe³na nazwa urz¹dzenia.
+		/// Pełna nazwa urządzenia.
 		/// </summary>
 		[XmlIgnore]
 		public override string Name
@@ -123,9 +123,9 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Pobiera domyœlne kodowanie danych urz¹dzenia.
+		/// Pobiera domyślne kodowanie danych urządzenia.
 		/// </summary>
-		/// <value>Domyœlne kodowanie danych urz¹dzenia.</value>
+		/// <value>Domyślne kodowanie danych urządzenia.</value>
 		[XmlIgnore]
 		public override System.Text.Encoding GetDefaultEncoding
 		{
@@ -134,9 +134,9 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Pobiera domyœlne opcje portu szeregowego.
+		/// Pobiera domyślne opcje portu szeregowego.
 		/// </summary>
-		/// <value>Domyœlne opcje portu szeregowego.</value>
+		/// <value>Domyślne opcje portu szeregowego.</value>
 		[XmlIgnore]
 		public override RSCommOptions GetDefaultRSOptions
 		{
@@ -164,7 +164,7 @@ namespace Communication.Thermal
         }
 		
 		/// <summary>
-		/// Lista urz¹dzeñ obs³ugiwanych przez ³¹cze.
+		/// Lista urządzeń obsługiwanych przez łącze.
 		/// </summary>
 		[XmlIgnore]
 		public override DeviceVersion[] SupportedDevices
@@ -173,9 +173,9 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Pobiera nazwê polecenia zwracaj¹cego wersjê urz¹dzenia.
+		/// Pobiera nazwę polecenia zwracającego wersję urządzenia.
 		/// </summary>
-		/// <value>Nazwa polecenia zwracaj¹cego wersjê.</value>
+		/// <value>Nazwa polecenia zwracającego wersję.</value>
 		/// <seealso cref="DeviceVersion"/>
 		protected override string GetVersionOrder
 		{
@@ -183,10 +183,10 @@ namespace Communication.Thermal
 		}
 
 		/// <summary>
-		/// Pobiera wersjê protoko³u obs³ugiwanego przez w³aœciw¹ wersjê ³¹cza.
+		/// Pobiera wersję protokołu obsługiwanego przez właściwą wersję łącza.
 		/// </summary>
-		/// <value>Wersja protoko³u komunikacyjnego.</value>
-		/// <remarks>Protoko³y mog¹ byæ wspólne dla wielu wersji dokumentu i ³¹cza.</remarks>
+		/// <value>Wersja protokołu komunikacyjnego.</value>
+		/// <remarks>Protokoły mogą być wspólne dla wielu wersji dokumentu i łącza.</remarks>
 		/// <seealso cref="DeviceVersion"/>
 		public override int GetVersionProtocol
 		{
@@ -204,7 +204,7 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Status word nie jest przed sum¹ kontroln¹
+		/// Status word nie jest przed sumą kontrolną
 		/// </summary>
 		protected override bool StatusBeforeCheckSum
 		{
@@ -217,15 +217,15 @@ namespace Communication.Thermal
 		#region Methods
 
 		/// <summary>
-		/// Sprawdza poprawnoœæ w³aœciwej instancji ³¹cza poprzez wys³anie
-		/// polecenia kontroli statusu urz¹dzenia i sprawdzenie otrzymanego
+		/// Sprawdza poprawność właściwej instancji łącza poprzez wysłanie
+		/// polecenia kontroli statusu urządzenia i sprawdzenie otrzymanego
 		/// statusu.
 		/// </summary>
 		/// <param name="data">The data.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
 		/// <returns>
-		/// <see langword="true"/> wtw, gdy status urz¹dzenia odczytany z danych
+		/// <see langword="true"/> wtw, gdy status urządzenia odczytany z danych
 		/// symbolizuje poprawny odczyt.
 		/// </returns>
 		public override bool IsDeviceStatus(RawData data, System.Collections.IDictionary options)
@@ -234,13 +234,13 @@ namespace Communication.Thermal
 		}
         
 		/// <summary>
-		/// Zwraca obiekt reprezentuj¹cy status urz¹dzenia odczytany z danych.
+		/// Zwraca obiekt reprezentujący status urządzenia odczytany z danych.
 		/// </summary>
-		/// <param name="data">Dane ze statusem urz¹dzenia.</param>
+		/// <param name="data">Dane ze statusem urządzenia.</param>
 		/// <param name="encoding">Kodowanie danych.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
-		/// <returns>Status urz¹dzenia odczytany z danych.</returns>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
+		/// <returns>Status urządzenia odczytany z danych.</returns>
 		/// <see cref="IDeviceStatus"/>
 		public override IDeviceStatus ReadDeviceStatus(RawData data, System.Text.Encoding encoding, System.Collections.IDictionary options)
 		{
@@ -253,9 +253,9 @@ namespace Communication.Thermal
 		#region Helper methods
 		
 		/// <summary>
-		/// Tworzy wersjê interpretuj¹c¹ dane odczytane za pomoc¹ polecenia versions.
+		/// Tworzy wersję interpretującą dane odczytane za pomocą polecenia versions.
 		/// </summary>
-		/// <param name="values">Odczytane wartoœci po wys³aniu polecenia wersji.</param>
+		/// <param name="values">Odczytane wartości po wysłaniu polecenia wersji.</param>
 		/// <seealso cref="DeviceVersion"/>
 		protected override DeviceVersion InternalGetDeviceVersion(List<IList<object>> values)
 		{
@@ -318,10 +318,10 @@ namespace Communication.Thermal
 		/// <param name="options">The options.</param>
 		protected override void ReadPack(RawData data, System.Text.Encoding encoding, System.Collections.IDictionary options)
 		{
-			// domyœlne obs³uga pakietu
+			// domyślne obsługa pakietu
 			int read = this.commImp.ReadPack(data.Data, 0, this.FramePrefix, this.FrameSuffix);
 			// The byte count returned by the port becomes the readable length of the buffer.
-			data.Count = read; // ustawiam d³ugoœæ odczytanych danych
+			data.Count = read; // ustawiam długość odczytanych danych
 		}
 		
 		/// <summary>
@@ -332,7 +332,7 @@ namespace Communication.Thermal
 		/// <param name="options">The options.</param>
 		protected override void WritePack(RawData data, System.Text.Encoding encoding, System.Collections.IDictionary options)
 		{
-			// domyœlne obs³uga pakietu
+			// domyślne obsługa pakietu
 			this.commImp.WritePack(data.Data, 0, data.Count, this.FramePrefix, this.FrameSuffix);
 		}
 

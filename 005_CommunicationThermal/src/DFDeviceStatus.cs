@@ -8,7 +8,7 @@ using Communication.Core.Serialization;
 namespace Communication.Thermal
 {
 	/// <summary>
-	/// Status urz¹dzenia DF1 (1.0.1).
+	/// Status urządzenia DF1 (1.0.1).
 	/// </summary>
 	public struct DFDeviceStatus : IDeviceStatus
 	{
@@ -78,12 +78,12 @@ namespace Communication.Thermal
 				return "OK";
 			}
 			
-			string get;
+			string message;
             // Known codes give their resource text; unknown ones fall back to a text with the id
             // and the code.
-            if (errorCodes.TryGetValue(Error, out get))
+            if (errorCodes.TryGetValue(Error, out message))
             {
-				return get;
+				return message;
             }
 			return string.Format("Was {0}, statusId=0x{1}, errorCode={2}", (IsSuccess ? "OK" : "NOT OK"), Id, Error);
 		}
@@ -98,18 +98,18 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Czy dane przechowuj¹ status po poprawnym odczycie.
+		/// Czy dane przechowują status po poprawnym odczycie.
 		/// </summary>
-		/// <param name="data">Dane ze statusem urz¹dzenia.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
+		/// <param name="data">Dane ze statusem urządzenia.</param>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
 		/// <returns>
-		/// <see langword="true"/> wtw, gdy przekazane dane zawieraj¹ status oznaczaj¹cy
+		/// <see langword="true"/> wtw, gdy przekazane dane zawierają status oznaczający
 		/// poprawny odczyt.
 		/// </returns>
 		/// <remarks><para>
-		/// W przypadku niezgodnoœci typu danych metoda powinna zwracaæ
-		/// <see langword="false"/>, bez zg³aszania wyj¹tku.
+		/// W przypadku niezgodności typu danych metoda powinna zwracać
+		/// <see langword="false"/>, bez zgłaszania wyjątku.
 		/// </para></remarks>
 		public static bool IsDeviceStatus(RawData data, IDictionary options)
 		{
@@ -128,26 +128,26 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Zwraca obiekt reprezentuj¹cy status urz¹dzenia odczytany z danych.
+		/// Zwraca obiekt reprezentujący status urządzenia odczytany z danych.
 		/// </summary>
 		/// <param name="data">Dane ze statusem.</param>
 		/// <param name="encoding">Kodowanie danych.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
-		/// <returns>Status urz¹dzenia odczytany z danych.</returns>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
+		/// <returns>Status urządzenia odczytany z danych.</returns>
 		/// <exception cref="ArgumentNullException">
 		/// <para>
-		/// Argument <paramref name="data"/> jest instancj¹ <see langword="null"/>.
+		/// Argument <paramref name="data"/> jest instancją <see langword="null"/>.
 		/// </para>
 		/// <para>
 		/// -or-
 		/// </para>
 		/// <para>
-		/// Argument <paramref name="encoding"/> jest instancj¹ <see langword="null"/>.
+		/// Argument <paramref name="encoding"/> jest instancją <see langword="null"/>.
 		/// </para>
 		/// </exception>
 		/// <exception cref="InvalidDataException">
-		/// Dane nie symbolizuj¹ poprawnego statusu pracy urz¹dzenia.
+		/// Dane nie symbolizują poprawnego statusu pracy urządzenia.
 		/// </exception>
 		public static IDeviceStatus ReadDeviceStatus(RawData data,Encoding encoding, IDictionary options)
 		{
@@ -189,10 +189,10 @@ namespace Communication.Thermal
         /// <returns></returns>
         public static string GetErrorMessage(int errorCode)
         {
-            string get;
-            if (errorCodes.TryGetValue(errorCode, out get))
+            string message;
+            if (errorCodes.TryGetValue(errorCode, out message))
             {
-				return get;
+				return message;
             }
         	// An unknown code gives an empty string, never null.
         	return string.Empty;

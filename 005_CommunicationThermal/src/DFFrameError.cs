@@ -8,7 +8,7 @@ using Communication.Core.Serialization;
 namespace Communication.Thermal
 {
 	/// <summary>
-	/// Status urz¹dzenia DF1 (1.0.1).
+	/// Status urządzenia DF1 (1.0.1).
 	/// </summary>
 	public struct DFFrameError : IDeviceStatus
 	{
@@ -29,7 +29,7 @@ namespace Communication.Thermal
 			frame = new Frame(
 				new ConstField("EE"), 
 				new ControlField {
-					Name = "Token",
+					Name = DFFrame.TokenOption,
 					RawField = new IntField(4) { XmlHexPrefix="0E" },
 					Optional = true
 				},
@@ -110,18 +110,18 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Czy dane przechowuj¹ status po poprawnym odczycie.
+		/// Czy dane przechowują status po poprawnym odczycie.
 		/// </summary>
-		/// <param name="data">Dane ze statusem urz¹dzenia.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
+		/// <param name="data">Dane ze statusem urządzenia.</param>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
 		/// <returns>
-		/// <see langword="true"/> wtw, gdy przekazane dane zawieraj¹ status oznaczaj¹cy
+		/// <see langword="true"/> wtw, gdy przekazane dane zawierają status oznaczający
 		/// poprawny odczyt.
 		/// </returns>
 		/// <remarks><para>
-		/// W przypadku niezgodnoœci typu danych metoda powinna zwracaæ
-		/// <see langword="false"/>, bez zg³aszania wyj¹tku.
+		/// W przypadku niezgodności typu danych metoda powinna zwracać
+		/// <see langword="false"/>, bez zgłaszania wyjątku.
 		/// </para></remarks>
 		public static bool IsDeviceStatus(RawData data, IDictionary options)
 		{
@@ -138,26 +138,26 @@ namespace Communication.Thermal
 		}
 		
 		/// <summary>
-		/// Zwraca obiekt reprezentuj¹cy status urz¹dzenia odczytany z danych.
+		/// Zwraca obiekt reprezentujący status urządzenia odczytany z danych.
 		/// </summary>
 		/// <param name="data">Dane ze statusem.</param>
 		/// <param name="encoding">Kodowanie danych.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
-		/// <returns>Status urz¹dzenia odczytany z danych.</returns>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
+		/// <returns>Status urządzenia odczytany z danych.</returns>
 		/// <exception cref="ArgumentNullException">
 		/// <para>
-		/// Argument <paramref name="data"/> jest instancj¹ <see langword="null"/>.
+		/// Argument <paramref name="data"/> jest instancją <see langword="null"/>.
 		/// </para>
 		/// <para>
 		/// -or-
 		/// </para>
 		/// <para>
-		/// Argument <paramref name="encoding"/> jest instancj¹ <see langword="null"/>.
+		/// Argument <paramref name="encoding"/> jest instancją <see langword="null"/>.
 		/// </para>
 		/// </exception>
 		/// <exception cref="InvalidDataException">
-		/// Dane nie symbolizuj¹ poprawnego statusu pracy urz¹dzenia.
+		/// Dane nie symbolizują poprawnego statusu pracy urządzenia.
 		/// </exception>
 		public static IDeviceStatus ReadDeviceStatus(RawData data,Encoding encoding, IDictionary options)
 		{
@@ -173,21 +173,21 @@ namespace Communication.Thermal
 			
 			// Any earlier token is cleared so the one found below comes only from this reply; this
 			// changes the caller's dictionary. options must not be null here.
-			if (options.Contains("Token"))
+			if (options.Contains(DFFrame.TokenOption))
 			{
-				options.Remove("Token");
+				options.Remove(DFFrame.TokenOption);
 			}
 
 			IList<object> values = frame.Read(data, encoding, options);
 			
 			try
 			{
-				int ucr = 0;
+				int token = 0;
 				// The token control field is expected to store its value in options under "Token"
 				// during the read; with no token the value stays 0.
-				if (options.Contains("Token"))
+				if (options.Contains(DFFrame.TokenOption))
 				{
-					ucr = Convert.ToInt32(options["Token"]);
+					token = Convert.ToInt32(options[DFFrame.TokenOption]);
 				}
 				// values holds only data fields, so index 0 is the error code and the optional
 				// order and field names follow.
@@ -203,7 +203,7 @@ namespace Communication.Thermal
 					field = Convert.ToString(values[2]);
 				}
 
-				return new DFFrameError { token = ucr, error = error, order = order, field = field };
+				return new DFFrameError { token = token, error = error, order = order, field = field };
 			}
 			catch (Exception ex)
 			{

@@ -7,12 +7,12 @@ using Communication.Core;
 namespace Communication.Thermal
 {
 	/// <summary>
-	/// Fabryka statusów pracy urz¹dzenia.
+	/// Fabryka statusów pracy urządzenia.
 	/// </summary>
 	public static class DFStatusFactory
 	{
 		/// <summary>
-		/// Sprawdza, czy przekazane dane zawieraj¹ status.
+		/// Sprawdza, czy przekazane dane zawierają status.
 		/// </summary>
 		public static bool IsDeviceStatus(RawData data, IDictionary options)
 		{
@@ -23,24 +23,24 @@ namespace Communication.Thermal
 
 			// Either layout is accepted; each check restores the read position, so both can test
 			// the same bytes.
-			return Thermal.DFDeviceStatus.IsDeviceStatus(data, options) ||
+			return DFDeviceStatus.IsDeviceStatus(data, options) ||
 				DFFrameError.IsDeviceStatus(data, options);
 		}
 		
 		/// <summary>
-		/// Zwraca status urz¹dzenia z odczytanych danych.
+		/// Zwraca status urządzenia z odczytanych danych.
 		/// </summary>
 		/// <param name="data">Dane ze statusem.</param>
 		/// <param name="encoding">Kodowanie danych.</param>
-		/// <param name="options">Opcjonalne parametry polecenia wysy³anego do
-		/// urz¹dzenia w trakcie identyfikacji.</param>
-		/// <returns>Obiekt reprezentuj¹cy status urz¹dzenia.</returns>
+		/// <param name="options">Opcjonalne parametry polecenia wysyłanego do
+		/// urządzenia w trakcie identyfikacji.</param>
+		/// <returns>Obiekt reprezentujący status urządzenia.</returns>
 		/// <exception cref="ArgumentNullException">
 		/// <para>
-		/// lub<paramref name="data"/> ma wartoœæ<see langword="null"/>.
+		/// lub<paramref name="data"/> ma wartość<see langword="null"/>.
 		/// </para>
 		/// <para>
-		/// lub<paramref name="encoding"/> ma wartoœæ<see langword="null"/>.
+		/// lub<paramref name="encoding"/> ma wartość<see langword="null"/>.
 		/// </para>
 		/// </exception>
 		/// <seealso cref="IDeviceStatus"/>
@@ -58,9 +58,9 @@ namespace Communication.Thermal
 			
 			// The plain status layout is tried before the error layout, so a reply matching both
 			// is read as a plain status.
-			if (Thermal.DFDeviceStatus.IsDeviceStatus(data, options))
+			if (DFDeviceStatus.IsDeviceStatus(data, options))
 			{
-				return Thermal.DFDeviceStatus.ReadDeviceStatus(data, encoding, options);
+				return DFDeviceStatus.ReadDeviceStatus(data, encoding, options);
 			}
 			if (DFFrameError.IsDeviceStatus(data, options))
 			{

@@ -11,31 +11,31 @@ namespace Communication.Thermal
 		private static NR4610FVEJ201Link prototype;
 		public const int ND_VERSION_PROTOCOL = 262401;
 		/// <summary>
-		/// Every entry passes the same 262401 value, unlike the Th variant's list, which passes
+		/// Every entry passes the same ND_VERSION_PROTOCOL value, unlike the Th variant's list, which passes
 		/// none.
 		/// </summary>
 		private static readonly DeviceVersion[] supportedDevices = new DeviceVersion[]
 		{
-			new DeviceVersion("4610-1NR FV EJ 2.01", DeviceType.Error, "4610-1NR FV EJ", 2, 1, 0, 262401),
-			new DeviceVersion("THERMAL HD 2.01", DeviceType.Error, "THERMAL HD", 10, 1, 0, 262401),
-			new DeviceVersion("THERMAL HD 2.02", DeviceType.Error, "THERMAL HD", 10, 2, 0, 262401, true),
-			new DeviceVersion("THERMAL HD 2.02 (Biletowa)", DeviceType.Error, "THERMAL HD", 10, 2, 3, 262401, true),
-			new DeviceVersion("THERMAL XL 3.01", DeviceType.Error, "THERMAL XL", 11, 1, 0, 262401),
-			new DeviceVersion("THERMAL XL 3.02", DeviceType.Error, "THERMAL XL", 11, 2, 0, 262401),
-			new DeviceVersion("THERMAL XL₂ 3.03", DeviceType.Error, "THERMAL XL2", 13, 3, 0, 262401),
-			new DeviceVersion("TRIO 1.01", DeviceType.Error, "TRIO", 12, 1, 0, 262401, true),
-			new DeviceVersion("TRIO 1.01 (Biletowa)", DeviceType.Error, "TRIO", 12, 1, 3, 262401, true),
-			new DeviceVersion("TRIO 1.02", DeviceType.Error, "TRIO", 12, 2, 0, 262401, true),
-			new DeviceVersion("TRIO 1.02 (Biletowa)", DeviceType.Error, "TRIO", 12, 2, 3, 262401, true),
-			new DeviceVersion("TEMO HS 2.01", DeviceType.Error, "TEMO HS", 2, 1, 0, 262401, true),
-			new DeviceVersion("TEMO HS 2.02", DeviceType.Error, "TEMO HS", 2, 2, 0, 262401, true),
-			new DeviceVersion("POSPAY 1.01", DeviceType.Error, "POSPAY", 14, 1, 0, 262401, false),
-			new DeviceVersion("TEMO HS 2.01 (Biletowa)", DeviceType.Error, "TEMO HS", 2, 1, 3, 262401, true),
-			new DeviceVersion("TEMO HS 2.02 (Biletowa)", DeviceType.Error, "TEMO HS", 2, 2, 3, 262401, true),
-			new DeviceVersion("TH230+ FV EJ 1.03", DeviceType.Error, "NIXDORF TH230+ FV EJ", 7, 3, 0, 262401, true),
-			new DeviceVersion("TH230+ FV EJ 1.03 (Biletowa)", DeviceType.Error, "NIXDORF TH230+ FV EJ", 7, 3, 3, 262401, true),
-			new DeviceVersion("THERMAL FV EJ 1.04", DeviceType.Error, "THERMAL FV EJ", 5, 4, 0, 262401),
-			new DeviceVersion("THERMAL FV 3.05", DeviceType.Error, "THERMAL FV", 3, 5, 0, 262401)
+			new DeviceVersion("4610-1NR FV EJ 2.01", DeviceType.Error, "4610-1NR FV EJ", 2, 1, 0, ND_VERSION_PROTOCOL),
+			new DeviceVersion("THERMAL HD 2.01", DeviceType.Error, "THERMAL HD", 10, 1, 0, ND_VERSION_PROTOCOL),
+			new DeviceVersion("THERMAL HD 2.02", DeviceType.Error, "THERMAL HD", 10, 2, 0, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("THERMAL HD 2.02 (Biletowa)", DeviceType.Error, "THERMAL HD", 10, 2, 3, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("THERMAL XL 3.01", DeviceType.Error, "THERMAL XL", 11, 1, 0, ND_VERSION_PROTOCOL),
+			new DeviceVersion("THERMAL XL 3.02", DeviceType.Error, "THERMAL XL", 11, 2, 0, ND_VERSION_PROTOCOL),
+			new DeviceVersion("THERMAL XL₂ 3.03", DeviceType.Error, "THERMAL XL2", 13, 3, 0, ND_VERSION_PROTOCOL),
+			new DeviceVersion("TRIO 1.01", DeviceType.Error, "TRIO", 12, 1, 0, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TRIO 1.01 (Biletowa)", DeviceType.Error, "TRIO", 12, 1, 3, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TRIO 1.02", DeviceType.Error, "TRIO", 12, 2, 0, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TRIO 1.02 (Biletowa)", DeviceType.Error, "TRIO", 12, 2, 3, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TEMO HS 2.01", DeviceType.Error, "TEMO HS", 2, 1, 0, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TEMO HS 2.02", DeviceType.Error, "TEMO HS", 2, 2, 0, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("POSPAY 1.01", DeviceType.Error, "POSPAY", 14, 1, 0, ND_VERSION_PROTOCOL, false),
+			new DeviceVersion("TEMO HS 2.01 (Biletowa)", DeviceType.Error, "TEMO HS", 2, 1, 3, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TEMO HS 2.02 (Biletowa)", DeviceType.Error, "TEMO HS", 2, 2, 3, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TH230+ FV EJ 1.03", DeviceType.Error, "NIXDORF TH230+ FV EJ", 7, 3, 0, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("TH230+ FV EJ 1.03 (Biletowa)", DeviceType.Error, "NIXDORF TH230+ FV EJ", 7, 3, 3, ND_VERSION_PROTOCOL, true),
+			new DeviceVersion("THERMAL FV EJ 1.04", DeviceType.Error, "THERMAL FV EJ", 5, 4, 0, ND_VERSION_PROTOCOL),
+			new DeviceVersion("THERMAL FV 3.05", DeviceType.Error, "THERMAL FV", 3, 5, 0, ND_VERSION_PROTOCOL)
 		};
 		[XmlIgnore]
 		public override string Name
@@ -52,7 +52,7 @@ namespace Communication.Thermal
 			get
 			{
 				// Returns the shared static array, not a copy.
-				return NR4610FVEJ201Link.supportedDevices;
+				return supportedDevices;
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace Communication.Thermal
 			{
 				// Taken from ND_VERSION_PROTOCOL rather than a literal, so this class follows any
 				// change to that field.
-				return NR4610FVEJ201Link.ND_VERSION_PROTOCOL;
+				return ND_VERSION_PROTOCOL;
 			}
 		}
 
@@ -81,13 +81,11 @@ namespace Communication.Thermal
 		/// </summary>
 		public new static NR4610FVEJ201Link Create()
 		{
-			if (NR4610FVEJ201Link.prototype == null)
+			if (prototype == null)
 			{
-				Link link = Link.LoadLinkFromBaseAndResource(NR4610FVEJ201Link.XMLFILE, typeof(NR4610FVEJ201Link));
-				NR4610FVEJ201Link.prototype = (NR4610FVEJ201Link)link;
+				prototype = (NR4610FVEJ201Link)LoadLinkFromBaseAndResource(XMLFILE, typeof(NR4610FVEJ201Link));
 			}
-			NR4610FVEJ201Link copy = (NR4610FVEJ201Link)NR4610FVEJ201Link.prototype.Clone();
-			return copy;
+			return (NR4610FVEJ201Link)prototype.Clone();
 		}
 	}
 }

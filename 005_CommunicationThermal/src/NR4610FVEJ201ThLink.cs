@@ -45,7 +45,7 @@ namespace Communication.Thermal
 			{
 				// Returns the shared static array itself, so a change to it is seen by every
 				// instance of this class.
-				return NR4610FVEJ201ThLink.supportedDevices;
+				return supportedDevices;
 			}
 		}
 
@@ -71,13 +71,11 @@ namespace Communication.Thermal
 		/// </summary>
 		public new static NR4610FVEJ201ThLink Create()
 		{
-			if (NR4610FVEJ201ThLink.prototype == null)
+			if (prototype == null)
 			{
-				Link link = Link.LoadLinkFromBaseAndResource(NR4610FVEJ201ThLink.XMLFILE, typeof(NR4610FVEJ201ThLink));
-				NR4610FVEJ201ThLink.prototype = (NR4610FVEJ201ThLink)link;
+				prototype = (NR4610FVEJ201ThLink)LoadLinkFromBaseAndResource(XMLFILE, typeof(NR4610FVEJ201ThLink));
 			}
-			NR4610FVEJ201ThLink copy = (NR4610FVEJ201ThLink)NR4610FVEJ201ThLink.prototype.Clone();
-			return copy;
+			return (NR4610FVEJ201ThLink)prototype.Clone();
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Communication.Thermal
 			typeof(Temo101Link).Namespace + ".Communication.DF101.Temo1.0.1.xml";
 		
 		/// <summary>
-		/// Obs³ugiwane urz¹dzenia.
+		/// Obsługiwane urządzenia.
 		/// </summary>
 		private static readonly DeviceVersion[] supportedDevices =
 		{
@@ -39,7 +39,7 @@ namespace Communication.Thermal
 		};
 
 		/// <summary>
-		/// Pe³na nazwa urz¹dzenia.
+		/// Pełna nazwa urządzenia.
 		/// </summary>
 		[XmlIgnore]
 		public override string Name
@@ -48,7 +48,7 @@ namespace Communication.Thermal
 		}
 
 		/// <summary>
-		/// Lista urz¹dzeñ obs³ugiwanych przez ³¹cze.
+		/// Lista urządzeń obsługiwanych przez łącze.
 		/// </summary>
 		[XmlIgnore]
 		public override DeviceVersion[] SupportedDevices
@@ -64,7 +64,7 @@ namespace Communication.Thermal
 		#region Methods
 
 		/// <summary>
-		/// Pobiera domyœln¹ instancjê obiektu <see cref="Temo101Link">.
+		/// Pobiera domyślną instancję obiektu <see cref="Temo101Link">.
 		/// </summary>
 		/// <see cref="Link.Create()"/>
 		public static Temo101Link Create()

@@ -26,7 +26,7 @@ namespace Communication.Thermal
 		private static readonly string XMLFILE = typeof(Temo102Link).Namespace+".Communication.DF101.Temo1.0.2.xml";
 		
 		/// <summary>
-		/// Obs³ugiwane urz¹dzenia.
+		/// Obsługiwane urządzenia.
 		/// </summary>
 		private static readonly DeviceVersion[] supportedDevices = new DeviceVersion[] {
 			// Temo 1.0.2
@@ -43,7 +43,7 @@ namespace Communication.Thermal
 		}
 
 		/// <summary>
-		/// Lista urz¹dzeñ obs³ugiwanych przez ³¹cze.
+		/// Lista urządzeń obsługiwanych przez łącze.
 		/// </summary>
 		[XmlIgnore]
 		public override DeviceVersion[] SupportedDevices
@@ -62,7 +62,7 @@ namespace Communication.Thermal
 		#region Methods
 
 		/// <summary>
-		/// Pobiera domyœln¹ instancjê obiektu <see cref="Temo102Link">.
+		/// Pobiera domyślną instancję obiektu <see cref="Temo102Link">.
 		/// </summary>
 		/// <see cref="Link.Create()"/>
 		public new static Temo102Link Create()

@@ -262,10 +262,10 @@ namespace Communication.Thermal
 			// fails, that result is returned and the order itself is never sent.
 			if ((order.Type & OrderType.AutoInit) == 0) 
 			{
-				CommResult ret0 = initOrder.Execute(this, null, null, commImp, encoding, options);
-				if (!ret0.IsSuccess) 
+				CommResult initResult = initOrder.Execute(this, null, null, commImp, encoding, options);
+				if (!initResult.IsSuccess) 
 				{
-					return ret0;
+					return initResult;
 				}
 			}
 			return base.InnerExecute (order, inputs, outputs, commImp, encoding, options);
@@ -325,15 +325,15 @@ namespace Communication.Thermal
 				string[] split = deviceID.Split('.');
 				int major = 0;
 				int minor = 0;
-				int moinor = 0;
+				int build = 0;
 				if (split.Length > 0)
 					major = int.Parse(split[0]);
 				if (split.Length > 1)
 					minor = int.Parse(split[1]);
 				if (split.Length > 2)
-					moinor = int.Parse(split[2]);
+					build = int.Parse(split[2]);
 				// The version name joins the model and the raw id, for example "TEMO 1.2".
-				return new DeviceVersion(deviceName+" "+deviceID, DeviceType.Thermal, deviceName, major, minor, moinor);
+				return new DeviceVersion(deviceName+" "+deviceID, DeviceType.Thermal, deviceName, major, minor, build);
 			} 
 			catch (Exception e)
 			{

@@ -37,7 +37,7 @@ namespace Communication.Thermal
 		{
 			get
 			{
-				return ThermalAHD201ThLink.supportedDevices;
+				return supportedDevices;
 			}
 		}
 		protected ThermalAHD201ThLink()
@@ -49,11 +49,11 @@ namespace Communication.Thermal
 		/// </summary>
 		public new static ThermalAHD201ThLink Create()
 		{
-			if (ThermalAHD201ThLink.prototype == null)
+			if (prototype == null)
 			{
-				ThermalAHD201ThLink.prototype = (ThermalAHD201ThLink)Link.LoadLinkFromBaseAndResource(ThermalAHD201ThLink.XMLFILE, typeof(ThermalAHD201ThLink));
+				prototype = (ThermalAHD201ThLink)LoadLinkFromBaseAndResource(XMLFILE, typeof(ThermalAHD201ThLink));
 			}
-			return (ThermalAHD201ThLink)ThermalAHD201ThLink.prototype.Clone();
+			return (ThermalAHD201ThLink)prototype.Clone();
 		}
 	}
 }

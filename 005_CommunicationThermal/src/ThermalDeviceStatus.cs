@@ -142,11 +142,11 @@ namespace Communication.Thermal
 			IList<object> values = frame.Read(data, encoding, options);
 			try 
 			{
-				int error_code = Convert.ToInt32(values[0]);
+				int errorCode = Convert.ToInt32(values[0]);
 				string id = Convert.ToString(values[1]);
 				ThermalDeviceStatus ret = new ThermalDeviceStatus();
 				ret.id = id;
-				ret.errorCode = error_code;
+				ret.errorCode = errorCode;
 				return ret;
 			} 
 			catch (Exception ex) 

@@ -28,8 +28,8 @@ namespace Communication.Thermal
         /// Each entry carries a protocol value of 0x040101, which packs 4.1.1.
         /// </summary>
         private static readonly DeviceVersion[] supportedDevices = new DeviceVersion[] {
-            new DeviceVersion("ND72F 2.3.2",DeviceType.Thermal,"ND77",3,2,0,0x040101),
-            new DeviceVersion("Thermal 4.2.2FV",DeviceType.Thermal,"THERMAL",4,2,0,0x040101)
+            new DeviceVersion("ND72F 2.3.2",DeviceType.Thermal,"ND77",3,2,0,DF_VERSION_PROTOCOL),
+            new DeviceVersion("Thermal 4.2.2FV",DeviceType.Thermal,"THERMAL",4,2,0,DF_VERSION_PROTOCOL)
         };
 
 		#endregion

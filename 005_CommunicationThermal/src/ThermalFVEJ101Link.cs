@@ -29,14 +29,14 @@ namespace Communication.Thermal
         /// in either order.
         /// </summary>
         private static readonly DeviceVersion[] supportedDevices = new DeviceVersion[] {
-			new DeviceVersion("Thermal 5.1.1 FVEJ",DeviceType.Thermal,"THERMAL FV EJ",5,1,0,0x040101),
-			new DeviceVersion("Thermal 6.1.1 FVEJ",DeviceType.Thermal,"THERMAL EJ FV",6,1,0,0x040101),
-			new DeviceVersion("Thermal 5.2.2 FVEJ",DeviceType.Thermal,"THERMAL FV EJ",5,2,0,0x040101),
-			new DeviceVersion("Thermal 6.2.2 FVEJ",DeviceType.Thermal,"THERMAL EJ FV",6,2,0,0x040101),
-			new DeviceVersion("Thermalhs 1.1.1 FVEJ",DeviceType.Thermal,"THERMAL HS FV EJ",1,1,0,0x040101),
-			new DeviceVersion("TE-EJ-FV 7.1.1",DeviceType.Thermal,"THERMAL EJ FV PS 3000",7,1,0,0x040101),
-			new DeviceVersion("ThermalHS 1.1.1",DeviceType.Thermal,"THERMAL HS FV EJ",1,1,0,0x040101),
-            new DeviceVersion("4.3.3 FVEJ", DeviceType.Thermal, "ND77", 3,3,0, 0x040101),
+			new DeviceVersion("Thermal 5.1.1 FVEJ",DeviceType.Thermal,"THERMAL FV EJ",5,1,0,DF_VERSION_PROTOCOL),
+			new DeviceVersion("Thermal 6.1.1 FVEJ",DeviceType.Thermal,"THERMAL EJ FV",6,1,0,DF_VERSION_PROTOCOL),
+			new DeviceVersion("Thermal 5.2.2 FVEJ",DeviceType.Thermal,"THERMAL FV EJ",5,2,0,DF_VERSION_PROTOCOL),
+			new DeviceVersion("Thermal 6.2.2 FVEJ",DeviceType.Thermal,"THERMAL EJ FV",6,2,0,DF_VERSION_PROTOCOL),
+			new DeviceVersion("Thermalhs 1.1.1 FVEJ",DeviceType.Thermal,"THERMAL HS FV EJ",1,1,0,DF_VERSION_PROTOCOL),
+			new DeviceVersion("TE-EJ-FV 7.1.1",DeviceType.Thermal,"THERMAL EJ FV PS 3000",7,1,0,DF_VERSION_PROTOCOL),
+			new DeviceVersion("ThermalHS 1.1.1",DeviceType.Thermal,"THERMAL HS FV EJ",1,1,0,DF_VERSION_PROTOCOL),
+            new DeviceVersion("4.3.3 FVEJ", DeviceType.Thermal, "ND77", 3,3,0, DF_VERSION_PROTOCOL),
 		};
 
 
