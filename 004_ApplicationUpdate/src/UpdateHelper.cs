@@ -99,9 +99,9 @@ namespace ApplicationUpdate {
 		}
 
 		public static void SerializeDescription(ApplicationDescription description,string folder) {
-			var siz = GetSerializer();
+			var serializer = GetSerializer();
 			using(Stream stm = new FileStream(folder+"\\"+Update.DESCRIPTIONFILE, FileMode.Create, FileAccess.Write)) {
-				siz.Serialize(stm,description);
+				serializer.Serialize(stm,description);
 			}
 		}
 
